@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.Advertisements;
+using UnityEngine.SceneManagement;
+
+
+/// <summary>
+/// Popup with no behaviour beyond ModularPopup.
+/// </summary>
+public class MPLoadMob : ModularPopup {
+
+}
