@@ -16,7 +16,7 @@ public class SelectAll : MonoBehaviour
         // clipboard.
         if(inF.isFocused)
         {
-            if(inF.selectionAnchorPosition != 0 && inF.selectionFocusPosition != inF.text.Length)
+            if(inF.selectionAnchorPosition != 0 || inF.selectionFocusPosition != inF.text.Length)
             {
                 inF.selectionAnchorPosition = 0;
                 inF.selectionFocusPosition = inF.text.Length;

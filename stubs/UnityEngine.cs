@@ -93,16 +93,8 @@ namespace UnityEngine
                 }
             }
             frameCount++;
-            List<MonoBehaviour> behaviours = roots.ToList().SelectMany(t => Behaviours(t.gameObject)).ToList();
-            foreach (MonoBehaviour b in behaviours.Where(b => !b.started))
-            {
-                if (b != null && b.isActiveAndEnabled && !b.started)
-                {
-                    b.started = true;
-                    Send(b, "Start");
-                }
-            }
-            foreach (MonoBehaviour b in behaviours)
+            StartNew();
+            foreach (MonoBehaviour b in roots.ToList().SelectMany(t => Behaviours(t.gameObject)).ToList())
             {
                 if (b != null && b.isActiveAndEnabled)
                 {
@@ -125,6 +117,23 @@ namespace UnityEngine
                 Object.DestroyImmediate(o);
             }
             toDestroy.Clear();
+            StartNew();
+        }
+
+        /// <summary>
+        /// Start for behaviours that have not started: those made since the last frame, and at the
+        /// end of a frame those made during it, so a click between frames finds them started.
+        /// </summary>
+        static void StartNew()
+        {
+            foreach (MonoBehaviour b in roots.ToList().SelectMany(t => Behaviours(t.gameObject)).Where(b => !b.started).ToList())
+            {
+                if (b != null && b.isActiveAndEnabled && !b.started)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
+            }
         }
 
         /// <summary>Lets seconds pass on the clock, one frame per second at most.</summary>
