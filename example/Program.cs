@@ -214,7 +214,7 @@ public static class Program
             else if (c is RawImage image)
             {
                 Vector2 size = ((RectTransform)t).sizeDelta;
-                shown = (image.texture == null ? "no picture" : "picture " + image.texture.width + "x" + image.texture.height) + ", drawn " + size.x + "x" + size.y;
+                shown = (image.texture == null ? "no texture" : "texture " + image.texture.width + "x" + image.texture.height) + ", drawn " + size.x + "x" + size.y + " " + image.color;
             }
             else if (c is RowController && t.gameObject.GetComponent<Image>().enabled)
             {

@@ -95,7 +95,8 @@ public class BattleHelperManager : MonoBehaviour
 
         // Loads once so the encounter's image ids are counted when images are consolidated. The
         // encounter is then cleared without saving and loaded again, this time from the rewritten
-        // data.
+        // data. The stored images come first, so that moving inline bytes into them keeps the rest.
+        LoadImages();
         LoadEncounter();
 
         ConsolodateImages();
@@ -326,14 +327,6 @@ public class BattleHelperManager : MonoBehaviour
     //This method removes any unused Images that are no longer saved anywhere
     public void ConsolodateImages()
     {
-        // Collects every image id still referenced by the encounter, the saved lists, PCs and
-        // NPCs. Any image not in this set is dropped below.
-        List<Guid?> imgIDs = currentEncounter.Select(x => x.entity.ImageID).ToList();
-
-        imgIDs.AddRange(GetLocalLists().SelectMany(x => x.list.Select(y => y.ImageID)));
-        imgIDs.AddRange(GetLocalPCs().Select(x => x.ImageID));
-        imgIDs.AddRange(GetLocalNPCs().Select(x => x.ImageID));
-
         // Re-saving everything rewrites records that still carry inline image bytes into their
         // image-id form before unused images are pruned.
         SaveEncounter();
@@ -355,6 +348,14 @@ public class BattleHelperManager : MonoBehaviour
         {
             SaveList(l);
         }
+
+        // Collects every image id still referenced by the encounter, the saved lists, PCs and
+        // NPCs, as re-saved above. Any image not in this set is dropped below.
+        List<Guid?> imgIDs = currentEncounter.Select(x => x.entity.ImageID).ToList();
+
+        imgIDs.AddRange(GetLocalLists().SelectMany(x => x.list.Select(y => y.ImageID)));
+        imgIDs.AddRange(GetLocalPCs().Select(x => x.ImageID));
+        imgIDs.AddRange(GetLocalNPCs().Select(x => x.ImageID));
 
         // Keeps only referenced images. Ids gathered above that are null match no entry and are
         // harmless.

@@ -32,8 +32,6 @@ namespace UnityEngine
         /// <summary>The stand-in's clock in seconds; it moves only through Wait.</summary>
         public static double time;
         public static int frameCount;
-        /// <summary>Every exception a script threw in a callback, as Unity's console would list it.</summary>
-        public static List<Exception> errors = new List<Exception>();
 
         public static void RegisterScene(string name, Action build)
         {
@@ -57,7 +55,6 @@ namespace UnityEngine
             roots.Clear();
             toDestroy.Clear();
             routines.Clear();
-            errors.Clear();
             pendingScene = null;
             time = 0;
             frameCount = 0;
@@ -154,7 +151,6 @@ namespace UnityEngine
             {
                 e = e.InnerException;
             }
-            errors.Add(e);
             Console.WriteLine(e.GetType().Name + ": " + e.Message);
         }
 
