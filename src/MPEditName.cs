@@ -204,7 +204,8 @@ public class MPEditName : ModularPopup {
       entity.id = Entity.GetNextGeneratedID();
     }
     entity.Name = transform.Find("Name").GetComponent<InputField>().text;
-    BattleHelperManager.instance.ReOrderEncounter(false, false);
+    // Portraits are found by the entity's id, so they are refreshed for a new one.
+    BattleHelperManager.instance.ReOrderEncounter(true, false);
     ClosePopup();
   }
 }

@@ -59,19 +59,20 @@ public class PortraitTests
             browser.FileName = Path.GetFileName(file);
             popup.LoadImage();
             Engine.Frame();
+            Game.Type(popup, "Name", "Ann Lee");
             popup.ConfirmEditName();
             Engine.Frame();
 
-            Assert.Equal(new byte[] { 0xFF, 0xD8 }, Stored(game, "Ann").Take(2));
-            Assert.Equal(200, game.Row("Ann").entity.ImageWidth);
-            GameObject portrait = Portrait(game, "Ann");
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, Stored(game, "Ann Lee").Take(2));
+            Assert.Equal(200, game.Row("Ann Lee").entity.ImageWidth);
+            GameObject portrait = Portrait(game, "Ann Lee");
             Assert.Equal(200, Drawn(portrait.transform).texture.width);
             Vector2 size = Drawn(portrait.transform).GetComponent<RectTransform>().sizeDelta;
             Assert.Equal(2f, size.x / size.y, 3);
-            Assert.Equal(300f, portrait.transform.position.y - game.Row("Ann").transform.position.y, 3);
+            Assert.Equal(300f, portrait.transform.position.y - game.Row("Ann Lee").transform.position.y, 3);
 
             game.Load("MainScene");
-            Assert.Equal(100, Drawn(Portrait(game, "Ann").transform).texture.height);
+            Assert.Equal(100, Drawn(Portrait(game, "Ann Lee").transform).texture.height);
             File.Delete(file);
         }
     }
