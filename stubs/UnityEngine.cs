@@ -1055,23 +1055,14 @@ namespace UnityEngine
     /// <summary>Reads file:// addresses from disk; nothing else is fetched.</summary>
     public class WWW
     {
-        public byte[] bytes = new byte[0];
-        public string error;
+        byte[] bytes = new byte[0];
 
         public WWW(string url)
         {
-            if (!url.StartsWith("file://"))
+            string path = url.StartsWith("file://") ? url.Substring("file://".Length) : null;
+            if (File.Exists(path))
             {
-                error = "only file:// addresses are read here";
-                return;
-            }
-            try
-            {
-                bytes = File.ReadAllBytes(url.Substring("file://".Length));
-            }
-            catch (Exception e)
-            {
-                error = e.Message;
+                bytes = File.ReadAllBytes(path);
             }
         }
 
