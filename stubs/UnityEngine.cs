@@ -405,16 +405,13 @@ namespace UnityEngine
                 {
                     DestroyImmediate(child.gameObject, allowDestroyingAssets);
                 }
-                foreach (Component c in g.components)
+                foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().Where(b => b.awoken))
                 {
-                    if (c is MonoBehaviour b && b.awoken)
-                    {
-                        Engine.Send(b, "OnDestroy");
-                    }
-                    c.destroyed = true;
+                    Engine.Send(b, "OnDestroy");
                 }
                 g.transform.SetParent(null, false);
                 Engine.roots.Remove(g.transform);
+                g.components.ForEach(c => c.destroyed = true);
             }
             obj.destroyed = true;
         }
@@ -640,7 +637,7 @@ namespace UnityEngine
             Vector3 world = position;
             Siblings().Remove(this);
             parentT = p;
-            if (p != null || !gameObject.isAsset && !destroyed)
+            if (p != null || !gameObject.isAsset)
             {
                 Siblings().Add(this);
             }
