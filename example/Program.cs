@@ -144,7 +144,8 @@ public static class Program
     static void Click(Component target, string method, string argument)
     {
         MethodInfo m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (argument == "" ? 0 : 1))
-            ?? target.GetType().GetMethods().First(x => x.Name == method && x.GetParameters().All(p => p.IsOptional));
+            ?? target.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().All(p => p.IsOptional))
+            ?? throw new ArgumentException("no method " + method + " taking " + (argument == "" ? "no argument" : "one argument"));
         object[] arguments = m.GetParameters().Select(p => argument == "" ? p.DefaultValue : Convert(argument, p.ParameterType)).ToArray();
         object result = m.Invoke(target, arguments);
         if (m.ReturnType != typeof(void))
