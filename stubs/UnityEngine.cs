@@ -91,7 +91,7 @@ namespace UnityEngine
             }
             frameCount++;
             StartNew();
-            foreach (MonoBehaviour b in roots.ToList().SelectMany(t => Behaviours(t.gameObject)).ToList())
+            foreach (MonoBehaviour b in SceneBehaviours())
             {
                 if (b != null && b.isActiveAndEnabled)
                 {
@@ -123,7 +123,7 @@ namespace UnityEngine
         /// </summary>
         static void StartNew()
         {
-            foreach (MonoBehaviour b in roots.ToList().SelectMany(t => Behaviours(t.gameObject)).Where(b => !b.started).ToList())
+            foreach (MonoBehaviour b in SceneBehaviours().Where(b => !b.started))
             {
                 if (b != null && b.isActiveAndEnabled && !b.started)
                 {
@@ -157,6 +157,11 @@ namespace UnityEngine
         internal static void DestroyLater(Object o)
         {
             toDestroy.Add(o);
+        }
+
+        static List<MonoBehaviour> SceneBehaviours()
+        {
+            return roots.ToList().SelectMany(t => Behaviours(t.gameObject)).ToList();
         }
 
         internal static IEnumerable<MonoBehaviour> Behaviours(GameObject g)
@@ -418,7 +423,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Engine.roots.ToList().SelectMany(t => t.gameObject.Active()).SelectMany(x => x.components).OfType<T>().FirstOrDefault();
+            return GameObject.ActiveInScene().SelectMany(x => x.components).OfType<T>().FirstOrDefault();
         }
     }
 

@@ -64,8 +64,7 @@ public class EncounterTests
         {
             game.Add("NPC", "Orc");
             game.Row("Orc").OpenEditName();
-            MPEditName popup = (MPEditName)ModularPopupManager.instance.LatestPopup;
-            Engine.Frame();
+            MPEditName popup = Game.Opened<MPEditName>();
             Assert.Equal("Orc", popup.transform.Find("Name").GetComponent<InputField>().text);
 
             Game.Type(popup, "Name", "Orc Chief");
@@ -86,7 +85,7 @@ public class EncounterTests
             game.Add("PC", "Ann", "20");
             game.Row("Ann").entity.HP = 10;
             game.Row("Ann").OpenEditHP();
-            MPEditHP popup = (MPEditHP)ModularPopupManager.instance.LatestPopup;
+            MPEditHP popup = Game.Opened<MPEditHP>();
             Game.Type(popup, "GainHP", gain);
             Game.Type(popup, "ReduceHP", reduce);
             Game.Type(popup, "HP", set);
@@ -103,7 +102,7 @@ public class EncounterTests
         {
             game.Add("PC", "Ann", "20");
             game.Row("Ann").OpenEditHP();
-            MPEditHP popup = (MPEditHP)ModularPopupManager.instance.LatestPopup;
+            MPEditHP popup = Game.Opened<MPEditHP>();
             Dropdown status = Game.Dropdown(popup, "StatusEffect");
             Assert.Equal("Normal", status.options[status.value].text);
 
@@ -145,8 +144,7 @@ public class EncounterTests
             game.Add("NPC", "Orc");
             game.Row("Orc").entity.Touch = 11;
             game.Row("Orc").OpenEditAC();
-            MPEditAC popup = (MPEditAC)ModularPopupManager.instance.LatestPopup;
-            Engine.Frame();
+            MPEditAC popup = Game.Opened<MPEditAC>();
             Game.Type(popup, "AC", "16");
             Game.Type(popup, "Touch", "x");
             popup.ConfirmEditAC();
@@ -164,8 +162,7 @@ public class EncounterTests
             game.Add("NPC", "Orc");
             game.Add("PC", "Ann");
             game.Row("Ann").OpenEditInitiative();
-            MPEditInitiative popup = (MPEditInitiative)ModularPopupManager.instance.LatestPopup;
-            Engine.Frame();
+            MPEditInitiative popup = Game.Opened<MPEditInitiative>();
             Game.Type(popup, "Initiative", "17");
             Game.Type(popup, "InitiativeMod", "3");
             popup.ConfirmEditInitiative();

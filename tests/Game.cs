@@ -44,6 +44,12 @@ public class Game : IDisposable
     public T Popup<T>(string type) where T : ModularPopup
     {
         ModularPopupManager.instance.Popup(type);
+        return Opened<T>();
+    }
+
+    /// <summary>The popup just opened, once a frame has run its Start.</summary>
+    public static T Opened<T>() where T : ModularPopup
+    {
         T popup = (T)ModularPopupManager.instance.LatestPopup;
         Engine.Frame();
         return popup;

@@ -25,9 +25,7 @@ public class PortraitTests
     static MPEditName EditName(Game game, string name)
     {
         game.Row(name).OpenEditName();
-        MPEditName popup = (MPEditName)ModularPopupManager.instance.LatestPopup;
-        Engine.Frame();
-        return popup;
+        return Game.Opened<MPEditName>();
     }
 
     static GameObject Portrait(Game game, string name)

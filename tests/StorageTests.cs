@@ -11,9 +11,7 @@ public class StorageTests
     static MPEntityOptions Options(Game game, string name)
     {
         game.Row(name).OpenOptions();
-        MPEntityOptions popup = (MPEntityOptions)ModularPopupManager.instance.LatestPopup;
-        Engine.Frame();
-        return popup;
+        return Game.Opened<MPEntityOptions>();
     }
 
     static List<string> Offered(MPEntityOptions popup, string dropdown)
