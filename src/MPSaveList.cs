@@ -15,6 +15,7 @@ public class MPSaveList : ModularPopup
     {
         list = new EntityList();
         list.list = BattleHelperManager.instance.currentEncounter.Select(x => x.entity).ToList();
+        list.roundNumber = BattleHelperManager.instance.turnCount;
     }
 
     public void Start()

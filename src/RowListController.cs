@@ -59,6 +59,7 @@ public class RowListController : RowController
         if(list.roundNumber != null)
         {
             BattleHelperManager.instance.turnCount = (int)list.roundNumber;
+            BattleHelperManager.instance.UpdateTurnCounter();
         }
         mp.ClosePopup();
     }

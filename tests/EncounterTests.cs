@@ -195,7 +195,7 @@ public class EncounterTests
         }
     }
 
-    static string Round()
+    internal static string Round()
     {
         return Object.FindObjectOfType<Canvas>().transform.Find("Foreground").Find("RoundCounter").GetComponent<Text>().text;
     }

@@ -172,7 +172,11 @@ public class StorageTests
         using (Game game = new Game())
         {
             game.Add("NPC", "Orc");
+            game.Manager.StartEncounter();
+            game.Manager.HighlightNext();
+            game.Manager.HighlightNext();
             game.Popup<MPSaveList>("MPSaveList").Save();
+            game.Manager.StopEncounter();
             game.Add("PC", "Ann");
             game.Popup<MPSaveList>("MPSaveList").Save();
             game.Popup<MPAreYouSureYouWantToClearTheList>("MPAreYouSureYouWantToClearTheList").ClearTheList();
@@ -183,6 +187,10 @@ public class StorageTests
             Lists(popup)[0].LoadListIntoEncounter();
             Engine.Frame();
             Assert.Equal(new[] { "Orc" }, game.Shown());
+            Assert.Equal("Round 2", EncounterTests.Round());
+            game.Manager.StartEncounter();
+            game.Manager.HighlightNext();
+            Assert.Equal("Round 3", EncounterTests.Round());
 
             popup = game.Popup<MPLoadList>("MPLoadList");
             Lists(popup)[1].MergeListWithEncounter();
