@@ -195,11 +195,6 @@ public class EncounterTests
         }
     }
 
-    internal static string Round()
-    {
-        return Object.FindObjectOfType<Canvas>().transform.Find("Foreground").Find("RoundCounter").GetComponent<Text>().text;
-    }
-
     static int Turn(Game game)
     {
         return game.Manager.currentEncounter.FindIndex(r => r.GetComponent<Image>().enabled);
@@ -224,18 +219,18 @@ public class EncounterTests
             Assert.Equal(1, Turn(game));
             manager.HighlightNext();
             Assert.Equal(0, Turn(game));
-            Assert.Equal("Round 1", Round());
+            Assert.Equal("Round 1", Game.Round());
 
             manager.HighlightPrevious();
             manager.HighlightPrevious();
             manager.HighlightPrevious();
             Assert.Equal(1, Turn(game));
-            Assert.Equal("Round -1", Round());
+            Assert.Equal("Round -1", Game.Round());
 
             manager.StopEncounter();
             Engine.Frame();
             Assert.Equal(-1, Turn(game));
-            Assert.Equal("Round 0", Round());
+            Assert.Equal("Round 0", Game.Round());
             Assert.True(manager.StartEncounterButton.activeSelf);
             Assert.False(manager.NextButton.activeSelf || manager.PreviousButton.activeSelf || manager.StopEncounterButton.activeSelf);
         }
@@ -271,7 +266,7 @@ public class EncounterTests
             Assert.Empty(game.Manager.currentEncounter);
             Assert.Empty(game.InOverlay("Row"));
             Assert.Equal("[]", PlayerPrefs.GetString("currentEncounter"));
-            Assert.Equal("Round 0", Round());
+            Assert.Equal("Round 0", Game.Round());
         }
     }
 

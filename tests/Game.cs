@@ -23,7 +23,6 @@ public class Game : IDisposable
         Screen.height = 1920;
         Screen.dpi = 440f;
         Console.SetOut(output);
-        Engine.Reset();
         Scenes.Register();
         Load(scene);
     }
@@ -92,6 +91,12 @@ public class Game : IDisposable
     public static void Type(Component popup, string field, string value)
     {
         popup.transform.Find(field).GetComponent<InputField>().text = value;
+    }
+
+    /// <summary>The round counter's text, such as "Round 0".</summary>
+    public static string Round()
+    {
+        return UnityEngine.Object.FindObjectOfType<Canvas>().transform.Find("Foreground").Find("RoundCounter").GetComponent<Text>().text;
     }
 
     public static Dropdown Dropdown(Component popup, string name)

@@ -47,7 +47,7 @@ public class StartTests
 
             Assert.Equal(new[] { "Orc", "Ann" }, game.Shown());
             Assert.Equal("12/12", Game.Text(game.Row("Ann"), "HP"));
-            Assert.Equal("Round 0", Object.FindObjectOfType<Canvas>().transform.Find("Foreground").Find("RoundCounter").GetComponent<Text>().text);
+            Assert.Equal("Round 0", Game.Round());
         }
     }
 }

@@ -187,10 +187,10 @@ public class StorageTests
             Lists(popup)[0].LoadListIntoEncounter();
             Engine.Frame();
             Assert.Equal(new[] { "Orc" }, game.Shown());
-            Assert.Equal("Round 2", EncounterTests.Round());
+            Assert.Equal("Round 2", Game.Round());
             game.Manager.StartEncounter();
             game.Manager.HighlightNext();
-            Assert.Equal("Round 3", EncounterTests.Round());
+            Assert.Equal("Round 3", Game.Round());
 
             popup = game.Popup<MPLoadList>("MPLoadList");
             Lists(popup)[1].MergeListWithEncounter();
