@@ -39,8 +39,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                e = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
-                Console.WriteLine(e.GetType().Name + ": " + e.Message);
+                Engine.Log(e);
             }
             if (Application.hasQuit)
             {

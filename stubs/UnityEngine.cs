@@ -123,7 +123,7 @@ namespace UnityEngine
         /// </summary>
         static void StartNew()
         {
-            foreach (MonoBehaviour b in SceneBehaviours().Where(b => !b.started))
+            foreach (MonoBehaviour b in SceneBehaviours())
             {
                 if (b != null && b.isActiveAndEnabled && !b.started)
                 {
@@ -145,7 +145,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void Log(Exception e)
+        /// <summary>Prints an exception's type and message, the invoked method's own for a reflected call.</summary>
+        public static void Log(Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null)
             {
