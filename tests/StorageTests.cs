@@ -21,7 +21,7 @@ public class StorageTests
 
     static List<string> TargetLines(Game game)
     {
-        return game.InOverlay("Target").Select(t => t.transform.Find("Name").GetComponent<Text>().text).ToList();
+        return game.InOverlay("Target").Select(t => Game.Text(t.transform, "Name")).ToList();
     }
 
     [Fact]
