@@ -735,8 +735,8 @@ public class BattleHelperManager : MonoBehaviour
 
                         float texRatio = (float)tex.width / (float)tex.height;
                         // Destroys the previous texture so repeated refreshes do not keep old
-                        // textures in memory.
-                        DestroyImmediate(creatureGraphic.transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture, true);
+                        // textures in memory; the prefab's shared texture is an asset and is kept.
+                        DestroyImmediate(creatureGraphic.transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
                         creatureGraphic.transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
                         // Width follows the image's aspect ratio at four row heights tall.
                         // Example: a 200×100 image with modHeight 50 and scale 1 becomes 400×200.

@@ -59,8 +59,8 @@ public class MPEditName : ModularPopup {
           
           float ratio = (float)tex.width/(float)tex.height;
           // The old portrait texture is destroyed before being replaced so it does not stay in
-          // memory.
-          DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture, true);
+          // memory; a prefab's shared texture is an asset, which DestroyImmediate leaves alone.
+          DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
           transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
 
           // Width is scaled by the aspect ratio so the portrait keeps its shape; a 200x100 image
@@ -156,7 +156,7 @@ public class MPEditName : ModularPopup {
     entity.ImageHeight = tex.height;
     tex.LoadImage(BattleHelperManager.instance.GetImageFromID(entity.ImageID));
 
-    DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture, true);
+    DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
     transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
     
     float ratio = (float)tex.width/(float)tex.height;
@@ -188,7 +188,7 @@ public class MPEditName : ModularPopup {
     entity.ImageHeight = tex.height;
     tex.LoadImage(BattleHelperManager.instance.GetImageFromID(entity.ImageID));
 
-    DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture, true);
+    DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
     transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
     
     float ratio = (float)tex.width/(float)tex.height;

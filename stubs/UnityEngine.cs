@@ -262,6 +262,8 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
+        /// <summary>Made while the prefabs are built, as Unity's assets are.</summary>
+        internal bool isAsset = Engine.buildingAssets;
 
         public string name { get; set; }
 
@@ -398,10 +400,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroyed now, with its children; OnDestroy runs on behaviours that woke.</summary>
+        /// <summary>
+        /// Destroyed now, with its children; OnDestroy runs on behaviours that woke. As in Unity, an
+        /// asset is left alone unless allowDestroyingAssets is set.
+        /// </summary>
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
         {
-            if (obj == null)
+            if (obj == null || (obj.isAsset && !allowDestroyingAssets))
             {
                 return;
             }
@@ -431,7 +436,6 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal List<Component> components = new List<Component>();
-        internal bool isAsset;
         internal bool active = true;
 
         public string tag = "Untagged";
@@ -439,7 +443,6 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            isAsset = Engine.buildingAssets;
             RectTransform t = new RectTransform();
             t.go = this;
             components.Add(t);

@@ -118,7 +118,8 @@ public class PortraitTests
             Assert.Null(game.Row("Ann").entity.ImageID);
             Assert.Null(Portrait(game, "Ann"));
             Assert.Equal("[]", PlayerPrefs.GetString("images"));
-            Assert.True(Drawn(popup).texture == Drawn(game.Manager.CREATURE_IMAGE_PREFAB.transform).texture);
+            Assert.True(Drawn(popup).texture != null && Drawn(popup).texture == Drawn(game.Manager.CREATURE_IMAGE_PREFAB.transform).texture);
+            Assert.True(Drawn(EditName(game, "Ann")).texture != null);
             File.Delete(AndroidPicker.pickedImage);
             AndroidPicker.pickedImage = null;
         }
