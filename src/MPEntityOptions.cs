@@ -45,6 +45,9 @@ public class MPEntityOptions : ModularPopup {
 
         transform.Find("AddTarget").GetComponent<Dropdown>().ClearOptions();
         transform.Find("AddTarget").GetComponent<Dropdown>().options.Clear();
+        // A blank first entry stays chosen, so that picking any creature changes the value and
+        // fires the change handler.
+        transform.Find("AddTarget").GetComponent<Dropdown>().options.Add(new Dropdown.OptionData(""));
       
         // The add list holds every other creature not already targeted.
         foreach(string name in BattleHelperManager.instance.currentEncounter.Select(x => x.entity).Where(x => x != null && x.id != entity.id && (!entity.targets.Any() || !entity.targets.Contains(x.id))).Select(x => numberedName(x.id)).ToList()) {
@@ -55,6 +58,7 @@ public class MPEntityOptions : ModularPopup {
         
         transform.Find("RemoveTarget").GetComponent<Dropdown>().ClearOptions();
         transform.Find("RemoveTarget").GetComponent<Dropdown>().options.Clear();
+        transform.Find("RemoveTarget").GetComponent<Dropdown>().options.Add(new Dropdown.OptionData(""));
         if(entity.targets.Any()) {
           foreach(string name in BattleHelperManager.instance.currentEncounter.Select(x => x.entity).Where(x => x != null && x.id != entity.id && entity.targets.Contains(x.id)).Select(x => numberedName(x.id)).Distinct().ToList()) {
             transform.Find("RemoveTarget").GetComponent<Dropdown>().options.Add(new Dropdown.OptionData(name));

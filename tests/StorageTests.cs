@@ -33,15 +33,15 @@ public class StorageTests
             game.Add("NPC", "Goblin");
             game.Add("PC", "Ann");
             MPEntityOptions popup = Options(game, "Ann");
-            Assert.Equal(new[] { "Goblin", "Goblin(1)" }, Offered(popup, "AddTarget"));
-            Assert.Empty(Offered(popup, "RemoveTarget"));
+            Assert.Equal(new[] { "", "Goblin", "Goblin(1)" }, Offered(popup, "AddTarget"));
+            Assert.Equal(new[] { "" }, Offered(popup, "RemoveTarget"));
 
             Game.Dropdown(popup, "AddTarget").value = 1;
             popup.AddTargetChangedHandler();
             Engine.Frame();
-            Assert.Equal(new[] { "Goblin" }, Offered(popup, "AddTarget"));
-            Assert.Equal(new[] { "Goblin(1)" }, Offered(popup, "RemoveTarget"));
-            Assert.Equal(new[] { "Goblin(1)" }, TargetLines(game));
+            Assert.Equal(new[] { "", "Goblin(1)" }, Offered(popup, "AddTarget"));
+            Assert.Equal(new[] { "", "Goblin" }, Offered(popup, "RemoveTarget"));
+            Assert.Equal(new[] { "Goblin" }, TargetLines(game));
             Assert.Equal(game.Row("Ann").transform.position.y - 100f, game.InOverlay("Target")[0].transform.position.y, 3);
 
             game.Manager.ShowHideTargets();
@@ -49,9 +49,12 @@ public class StorageTests
             Assert.Empty(TargetLines(game));
             game.Manager.ShowHideTargets();
             Engine.Frame();
-            Assert.Equal(new[] { "Goblin(1)" }, TargetLines(game));
+            Assert.Equal(new[] { "Goblin" }, TargetLines(game));
 
             popup.AddTargetChangedHandler();
+            Game.Dropdown(popup, "AddTarget").value = 1;
+            popup.AddTargetChangedHandler();
+            Game.Dropdown(popup, "RemoveTarget").value = 1;
             popup.RemoveTargetChangedHandler();
             Engine.Frame();
             Assert.Equal(new[] { "Goblin(1)" }, TargetLines(game));
@@ -59,7 +62,7 @@ public class StorageTests
             popup.ClearAllTargets();
             Engine.Frame();
             Assert.Empty(TargetLines(game));
-            Assert.Equal(new[] { "Goblin", "Goblin(1)" }, Offered(popup, "AddTarget"));
+            Assert.Equal(new[] { "", "Goblin", "Goblin(1)" }, Offered(popup, "AddTarget"));
         }
     }
 
@@ -88,7 +91,9 @@ public class StorageTests
         {
             game.Add("NPC", "Orc");
             game.Add("PC", "Ann");
-            Options(game, "Ann").AddTargetChangedHandler();
+            MPEntityOptions options = Options(game, "Ann");
+            Game.Dropdown(options, "AddTarget").value = 1;
+            options.AddTargetChangedHandler();
             Engine.Frame();
             Assert.Equal(new[] { "Orc" }, TargetLines(game));
 
