@@ -208,7 +208,7 @@ public class BattleHelperManager : MonoBehaviour
             {
                 GameObject r = Instantiate(ruler.gameObject, ruler.parent);
                 r.GetComponent<Image>().enabled = true;
-                r.transform.position = new Vector3(ruler.position.x - locationOfRows.position.x, ruler.position.y - iter * RowController.modHeight);
+                r.transform.position = new Vector3(ruler.position.x, ruler.position.y - iter * RowController.modHeight);
                 r.transform.localScale = ruler.localScale;
                 rulers.Add(r);
                 // The slot arithmetic must match ReOrderEncounter: three slots for an image and
@@ -220,7 +220,7 @@ public class BattleHelperManager : MonoBehaviour
             {
                 GameObject r = Instantiate(ruler.gameObject, ruler.parent);
                 r.GetComponent<Image>().enabled = true;
-                r.transform.position = new Vector3(ruler.position.x - locationOfRows.position.x, ruler.position.y - iter++ * RowController.modHeight);
+                r.transform.position = new Vector3(ruler.position.x, ruler.position.y - iter++ * RowController.modHeight);
                 r.transform.localScale = ruler.localScale;
                 rulers.Add(r);
             }
@@ -231,7 +231,7 @@ public class BattleHelperManager : MonoBehaviour
                     {
                         GameObject r = Instantiate(ruler.gameObject, ruler.parent);
                         r.GetComponent<Image>().enabled = true;
-                        r.transform.position = new Vector3(ruler.position.x - locationOfRows.position.x, ruler.position.y - iter++ * RowController.modHeight);
+                        r.transform.position = new Vector3(ruler.position.x, ruler.position.y - iter++ * RowController.modHeight);
                         r.transform.localScale = ruler.localScale;
                         rulers.Add(r);
                     }

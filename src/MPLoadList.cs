@@ -53,7 +53,7 @@ public class MPLoadList : ModularPopup {
     for(int i = 0; i < Mathf.Max(rows.Count, 12); i++) {
       GameObject ruler3 = Instantiate(ruler.gameObject, ruler.parent);
       ruler3.GetComponent<Image>().enabled = true;
-      ruler3.transform.position = new Vector3(ruler.position.x - locationOfRows.position.x, locationOfRows.position.y - i * theHeight, 0);
+      ruler3.transform.position = new Vector3(ruler.position.x, locationOfRows.position.y - i * theHeight, 0);
       ruler3.transform.localScale = ruler.localScale;
       rulers.Add(ruler3);
     }

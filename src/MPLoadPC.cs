@@ -69,7 +69,7 @@ public class MPLoadPC : ModularPopup
         {
             GameObject GO = Instantiate(ruler.gameObject, ruler.parent);
             GO.GetComponent<Image>().enabled = true;
-            GO.transform.position = new Vector3(ruler.position.x - locationOfRows.position.x, locationOfRows.position.y - (i * theHeight), 0);
+            GO.transform.position = new Vector3(ruler.position.x, locationOfRows.position.y - (i * theHeight), 0);
             GO.transform.localScale = ruler.localScale;
             rulers.Add(GO);
         }

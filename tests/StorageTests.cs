@@ -125,6 +125,8 @@ public class StorageTests
             Assert.Equal("Ann\n2 already in list", Game.Text(ann, "Name"));
             Assert.Equal(new[] { "Ann", "Orc", "Ann(1)", "Ann(2)" }, game.Shown());
             Assert.Equal(new[] { "12/12", "-/-", "12/12", "12/12" }, game.Shown("HP"));
+            Assert.Equal(ann.transform.position.x, pcs.transform.Find("OverlayMask").Find("Overlay").Find("HorizontalDivider (1)(Clone)").position.x, 3);
+            Assert.Equal(game.Row("Ann").transform.position.x, game.InOverlay("HorizontalDivider (1)(Clone)")[0].transform.position.x, 3);
 
             ann.DeleteFromLocalStorage();
             Engine.Frame();
