@@ -52,7 +52,7 @@ public class BattleHelperManager : MonoBehaviour
     private void Awake()
     {
         // Keeps the first instance and destroys later copies of this object.
-        if (instance != this || instance == null)
+        if (instance == null || instance == this)
         {
             instance = this;
         }
@@ -287,7 +287,7 @@ public class BattleHelperManager : MonoBehaviour
         List<Guid?> imgIDs = Lists.SelectMany(x => x.list).Select(x => x.ImageID).Where(x => x != null).ToList();
         // Reloads the stored images if any referenced id seems to be missing from the in-memory
         // list.
-        if (imgIDs.Where(y => !images.Select(x => x.id == y).Any()).Any())
+        if (imgIDs.Where(y => !images.Where(x => x.id == y).Any()).Any())
         {
             LoadImages();
         }
@@ -425,7 +425,7 @@ public class BattleHelperManager : MonoBehaviour
         }
 
         List<Guid?> imgIDs = PCs.Select(x => x.ImageID).Where(x => x != null).ToList();
-        if (imgIDs.Where(y => !images.Select(x => x.id == y).Any()).Any())
+        if (imgIDs.Where(y => !images.Where(x => x.id == y).Any()).Any())
         {
             LoadImages();
         }
@@ -514,7 +514,7 @@ public class BattleHelperManager : MonoBehaviour
         }
 
         List<Guid?> imgIDs = NPCs.Select(x => x.ImageID).Where(x => x != null).ToList();
-        if (imgIDs.Where(y => !images.Select(x => x.id == y).Any()).Any())
+        if (imgIDs.Where(y => !images.Where(x => x.id == y).Any()).Any())
         {
             LoadImages();
         }
@@ -894,7 +894,7 @@ public class BattleHelperManager : MonoBehaviour
             }
 
             List<Guid?> imgIDs = currentEncounter.Select(x => x.entity.ImageID).Where(x => x != null).ToList();
-            if (imgIDs.Where(y => !images.Select(x => x.id == y).Any()).Any())
+            if (imgIDs.Where(y => !images.Where(x => x.id == y).Any()).Any())
             {
                 LoadImages();
             }

@@ -37,6 +37,7 @@ public class EntityList
         EntityList newlist = new EntityList();
         newlist.id = id; 
         newlist.Name = Name;
+        newlist.roundNumber = roundNumber;
         newlist.list = new List<Entity>();
 
         foreach (Entity e in list)

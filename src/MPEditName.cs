@@ -175,9 +175,15 @@ public class MPEditName : ModularPopup {
     string file = "file://" + fb.AddressPath + fb.FileName;
     WWW www = new WWW(file);
     yield return www;
+    // A file that could not be read leaves the portrait as it was.
+    if(!string.IsNullOrEmpty(www.error)) {
+      www.Dispose();
+      yield break;
+    }
     // The 2x2 size is replaced once the downloaded image is loaded into it.
     Texture2D tex = new Texture2D(2,2);
     www.LoadImageIntoTexture(tex);
+    www.Dispose();
     ImageEntry entImg = new ImageEntry();
     entImg.id = Guid.NewGuid();
     entImg.Image = tex.EncodeToJPG(40);

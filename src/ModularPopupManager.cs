@@ -35,9 +35,9 @@ public class ModularPopupManager : MonoBehaviour {
 
     void Awake()
     {
-        // The first Awake always claims the instance, because instance is null and differs from
-        // this; any later manager also replaces it, so the Destroy branch never runs.
-        if (instance != this || instance == null)
+        // The first manager claims the instance; a later one, while the first still exists, is
+        // destroyed.
+        if (instance == null || instance == this)
             instance = this;
         else
             Destroy(this.gameObject);

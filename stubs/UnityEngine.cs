@@ -1059,9 +1059,12 @@ namespace UnityEngine
     }
 
     /// <summary>Reads file:// addresses from disk; nothing else is fetched.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         byte[] bytes = new byte[0];
+
+        /// <summary>Null once the file is read; what went wrong otherwise.</summary>
+        public string error;
 
         public WWW(string url)
         {
@@ -1070,6 +1073,15 @@ namespace UnityEngine
             {
                 bytes = File.ReadAllBytes(path);
             }
+            else
+            {
+                error = "no file at " + url;
+            }
+        }
+
+        public void Dispose()
+        {
+            bytes = new byte[0];
         }
 
         public void LoadImageIntoTexture(Texture2D tex)
