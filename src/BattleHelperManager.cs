@@ -733,7 +733,7 @@ public class BattleHelperManager : MonoBehaviour
                     {
                         tex.LoadImage(GetImageFromID(row.entity.ImageID));
 
-                        float texRatio = (float)tex.width / (float)tex.height;
+                        float texRatio = (float)tex.width / tex.height;
                         // Destroys the previous texture so repeated refreshes do not keep old
                         // textures in memory; the prefab's shared texture is an asset and is kept.
                         DestroyImmediate(creatureGraphic.transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);

@@ -57,7 +57,7 @@ public class MPEditName : ModularPopup {
         try {
           tex.LoadImage(BattleHelperManager.instance.GetImageFromID(entity.ImageID));
           
-          float ratio = (float)tex.width/(float)tex.height;
+          float ratio = (float)tex.width/tex.height;
           // The old portrait texture is destroyed before being replaced so it does not stay in
           // memory; a prefab's shared texture is an asset, which DestroyImmediate leaves alone.
           DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
@@ -159,7 +159,7 @@ public class MPEditName : ModularPopup {
     DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
     transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
     
-    float ratio = (float)tex.width/(float)tex.height;
+    float ratio = (float)tex.width/tex.height;
     float ppu = FindObjectOfType<Canvas>().scaleFactor;
     
     transform.Find("ImageMask").Find("RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(ppu * 4f * ratio/ppu * RowController.modHeight/ppu, ppu * 4f/ppu * RowController.modHeight/ppu);
@@ -197,7 +197,7 @@ public class MPEditName : ModularPopup {
     DestroyImmediate(transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture);
     transform.Find("ImageMask").Find("RawImage").GetComponent<RawImage>().texture = tex;
     
-    float ratio = (float)tex.width/(float)tex.height;
+    float ratio = (float)tex.width/tex.height;
     float ppu = FindObjectOfType<Canvas>().scaleFactor;
     
     transform.Find("ImageMask").Find("RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(ppu * 4f * ratio/ppu * RowController.modHeight/ppu, ppu * 4f/ppu * RowController.modHeight/ppu);
