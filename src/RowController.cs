@@ -198,8 +198,7 @@ public class RowController : MonoBehaviour
         }else{
             name = entity.Name;
         }
-        string dice = string.Empty;
-        MP.SetTitle("Edit Initiative for \"" + name + "\"\n" + dice);
+        MP.SetTitle("Edit Initiative for \"" + name + "\"\n");
         MP.entity = entity;
     }
 }
